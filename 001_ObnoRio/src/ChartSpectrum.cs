@@ -90,9 +90,9 @@ namespace ObnoRio
             m_vdValues = new double[values.Length];
             for (int i = 0; i < values.Length; i++)
             {
-                // Dots are turned into commas before parsing, and any entry that fails to parse
-                // aborts the whole initialisation.
-                if (!Double.TryParse(values[i].Replace('.',','), out m_vdValues[i])) throw new ErrException(ErrCode.StringIsNotADouble, "");
+                // Dots are turned into commas and parsed with a comma-decimal culture, so "1.5" and
+                // "1,5" both give 1.5; any entry that fails to parse aborts the whole initialisation.
+                if (!Double.TryParse(values[i].Replace('.',','), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.GetCultureInfo("de-DE"), out m_vdValues[i])) throw new ErrException(ErrCode.StringIsNotADouble, "");
             }
             m_dFirstWL = firstWL;
             m_dIncWL = incWL;

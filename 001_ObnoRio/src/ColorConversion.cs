@@ -60,19 +60,19 @@ namespace ObnoRio
                                                                     -0.091164990, 0.252426742, 0.015705955,
                                                                     0.000920727, -0.002549400, 0.178594751 };
 
-        private static readonly double[] s_SRGB_XYZ_Coeffs = new double[] { 3.240625477, -1.537207972, -0.498628599,
+        private static readonly double[] s_XYZ_SRGB_Coeffs = new double[] { 3.240625477, -1.537207972, -0.498628599,
                                                                          -0.968930715, 1.875756061, 0.041517524,
                                                                          0.055710120, -0.204021051, 1.056995942 };
 
-        private static readonly double[] s_XYZ_SRGB_Coeffs = new double[] { 0.4124, 0.3576, 0.1805,
+        private static readonly double[] s_SRGB_XYZ_Coeffs = new double[] { 0.4124, 0.3576, 0.1805,
                                                                          0.2126, 0.7152, 0.0722,
                                                                          0.0193, 0.1192, 0.9505 };
 
-        private static readonly double[] s_EBURGB_XYZ_Coeffs = new double[] { 3.05958989, -1.39274638, -0.474677324,
+        private static readonly double[] s_XYZ_EBURGB_Coeffs = new double[] { 3.05958989, -1.39274638, -0.474677324,
                                                                            -0.967628725, 1.874840829, 0.04166583,
                                                                            0.068796524, -0.229898168, 1.069304567 };
 
-        private static readonly double[] s_XYZ_EBURGB_Coeffs = new double[] { 0.431, 0.342, 0.178,
+        private static readonly double[] s_EBURGB_XYZ_Coeffs = new double[] { 0.431, 0.342, 0.178,
                                                                            0.222, 0.707, 0.071,
                                                                            0.020, 0.130, 0.939 };
 
@@ -422,17 +422,18 @@ namespace ObnoRio
         }
 
         /// <summary>
-        /// The constants repeat rows one and three of s_RGB_XYZ_Coeffs and must be kept in step
-        /// with that table. Y is taken as L, not from the table's second row.
+        /// The constants repeat the rows of s_RGB_XYZ_Coeffs and must be kept in step with that
+        /// table. Y is taken as L, and the second row scales r, g, b to it.
         /// </summary>
         public void Lrg_XYZ(double L, double kr, double kg, out double X, out double Y, out double Z)
         {
             if (L != 0)
             {
                 double kb = 1 - kr - kg;
-                X = L * (2.7689 * kr + 1.7518 * kg + 1.1302 * kb);
+                double k = L / (1.0000 * kr + 4.5907 * kg + 0.0601 * kb);
+                X = k * (2.7689 * kr + 1.7518 * kg + 1.1302 * kb);
                 Y = L;
-                Z = L * (0.0565 * kg + 5.5943 * kb);
+                Z = k * (0.0565 * kg + 5.5943 * kb);
             }
             else
             {

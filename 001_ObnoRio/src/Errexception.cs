@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 namespace ObnoRio
 {
     [ClassInterface(ClassInterfaceType.AutoDual)]
-    public class ErrException:System.Exception
+    public partial class ErrException:System.Exception
     {
         ErrCode m_ErrCode;
         string m_Comment;
@@ -17,6 +17,7 @@ namespace ObnoRio
         {
             m_ErrCode   = ec;
             m_Comment   = comment;
+            sCodeStr    = ErrCodeToString(ec);
             // Because the flag is cleared here, the message box below never shows and no exception
             // opens a dialog.
             s_bShowMsg  = false;

@@ -35,6 +35,24 @@ namespace ObnoRio
         StandardIlluminant_F11
     }
 
+    /// <summary>
+    /// Interpolation and extrapolation modes of ChartSpectrum; Constant must stay the highest.
+    /// </summary>
+    public enum interExtraModes
+    {
+        Zero = 0,
+        Linear = 1,
+        Cubic = 2,
+        Constant = 3
+    }
+
+    public enum lowPassModes
+    {
+        none = 0,
+        InfiniteGaussian = 1,
+        TruncatedParabolic = 2
+    }
+
     public enum MacAdamEllipseType
     {
         /// <summary>
