@@ -151,6 +151,14 @@ namespace ObnoRio.Tests
                     Assert.True(Math.Abs(f[i] - new[] { 3.0f, 7.0f, 5.0f }[i]) < 1e-3, type + " float " + i);
             }
             Check.Throws(ErrCode.IllegalColorSpace, () => cs.SetDestination(3, 17.6965, 17.6965, 17.6965));
+
+            // After HSV, an RGB target converts XYZ as a new ColorSpace does.
+            double r, g, b, r0, g0, b0;
+            new ColorSpace().XYZ_RGB(0.3, 0.4, 0.5, out r0, out g0, out b0);
+            cs.SetDestination((int)ColorSpace.COLSPA_TYPE.COLSPA_HSV, 17.6965, 17.6965, 17.6965);
+            cs.SetDestination((int)ColorSpace.COLSPA_TYPE.COLSPA_CIE_RGB, 17.6965, 17.6965, 17.6965);
+            cs.XYZ_RGB(0.3, 0.4, 0.5, out r, out g, out b);
+            Assert.Equal(new[] { r0, g0, b0 }, new[] { r, g, b });
         }
 
         [Fact]

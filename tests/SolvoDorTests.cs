@@ -56,6 +56,9 @@ namespace ObnoRio.Tests
 
             Assert.Equal(0, Run(dll + " /x", out output));
             Assert.Contains("ist schon registriert", output);
+            // A name that only begins another assembly's class names is not registered.
+            Run("\"" + Path.Combine(s_Dir, "Obno.dll") + "\" /x", out output);
+            Assert.DoesNotContain("ist schon registriert", output);
 
             Assert.Equal(0, Run(dll + " /u", out output));
             Assert.False(ObnoRioIsRegistered(), output);

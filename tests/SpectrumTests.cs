@@ -54,6 +54,10 @@ namespace ObnoRio.Tests
                 cs.SetInterpolation((int)interExtraModes.Cubic);
                 Assert.Equal(3.375, cs.Value(415.0), 9);
                 Assert.Equal(42.875, cs.Value(435.0), 9);
+                // Constant holds the value of the point at or below the position.
+                cs.SetInterpolation((int)interExtraModes.Constant);
+                Assert.Equal(1.0, cs.Value(416.0));
+                Assert.Equal(8.0, cs.Value(420.0));
                 Check.Throws(ErrCode.IllegalInterpolation, () => cs.SetInterpolation(4));
             }
         }
@@ -87,6 +91,9 @@ namespace ObnoRio.Tests
                 gauss.SetLowPass((int)lowPassModes.InfiniteGaussian);
                 gauss.SetLowPassWidth(10.0);
                 Assert.Equal(0.5642099, gauss.Value(430.0), 6);
+                // Narrow: only the peak, 1 nm above, carries weight.
+                gauss.SetLowPassWidth(3.0);
+                Assert.Equal(1.0, gauss.Value(429.0), 12);
 
                 // A parabola fitted to the values of a parabola gives the parabola back.
                 ChartSpectrum parabolic = listed ? new ChartSpectrum(square, wls, "p") : new ChartSpectrum(square, 400.0, 10.0, "p");
@@ -167,6 +174,12 @@ namespace ObnoRio.Tests
             Assert.Equal(0.0, y.F1Prime(ObserverType.CIE1931_2deg, 1, 1), 9);
             Assert.True(y.F1Prime(ObserverType.CIE1931_2deg, 0, 1) > 0.0);
             Check.Throws(ErrCode.IllegalIndex, () => y.F1Prime(ObserverType.CIE1931_2deg, 5, 0));
+
+            // A flat spectrum: f1' = sum |K1 - V| / sum V, with K1 the mean of V over 380..780 nm.
+            double sumV = 0.0, dev = 0.0;
+            for (int i = 380; i <= 780; i++) sumV += y.Value(i);
+            for (int i = 380; i <= 780; i++) dev += System.Math.Abs(sumV / 400.0 - y.Value(i));
+            Assert.Equal(dev / sumV, new ConstSpectrum(1.0).F1Prime(ObserverType.CIE1931_2deg, 1, 0), 2);
         }
     }
 }

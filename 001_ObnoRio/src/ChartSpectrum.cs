@@ -327,9 +327,9 @@ namespace ObnoRio
                 sum = 0.0; /* sum of weights */
                 sumVal = 0.0; /* sum of weights times values */
 
-                // The walk goes outward from the grid point just below pos. Weights only shrink
-                // with distance, so the first weight under the cutoff ends that direction.
-                for (i = hidx; i < m_vdValues.Length; i++)
+                // The walks go outward from the grid points on either side of pos. Weights only
+                // shrink with distance, so the first weight under the cutoff ends that direction.
+                for (i = hidx + 1; i < m_vdValues.Length; i++)
                 {
                     diff = m_dFirstWL + i * m_dIncWL - pos;
                     double h = Math.Exp(diff * diff * coeff);
@@ -338,7 +338,7 @@ namespace ObnoRio
                     sumVal += h * m_vdValues[i];
                 }
 
-                for (i = hidx - 1; i >= 0; i--)
+                for (i = hidx; i >= 0; i--)
                 {
                     diff = m_dFirstWL + i * m_dIncWL - pos;
                     double h = Math.Exp(diff * diff * coeff);
@@ -435,6 +435,9 @@ namespace ObnoRio
                 return res;
             }
 
+            // Constant holds the value of the grid point at or below pos.
+            if (m_iInterpolation == (int)interExtraModes.Constant) return m_vdValues[hidx];
+
             return 0.0;
         }
 
@@ -485,7 +488,7 @@ namespace ObnoRio
                 double sum = 0.0; /* sum of weights */
                 double sumVal = 0.0; /* sum of weights times values */
 
-                for (i = left; i < m_vdWaveLengths.Length; i++)
+                for (i = left + 1; i < m_vdWaveLengths.Length; i++)
                 {
                     double diff = m_vdWaveLengths[i] - pos;
                     double h = Math.Exp(diff * diff * coeff);
@@ -494,7 +497,7 @@ namespace ObnoRio
                     sumVal += h * m_vdValues[i];
                 }
 
-                for (i = left - 1; i >= 0; i--)
+                for (i = left; i >= 0; i--)
                 {
                     double diff = m_vdWaveLengths[i] - pos;
                     double h = Math.Exp(diff * diff * coeff);
@@ -589,6 +592,9 @@ namespace ObnoRio
                 double res = (1.0 - half) * m_vdValues[left] + half * m_vdValues[left + 1];
                 return res;
             }
+
+            if (m_iInterpolation == (int)interExtraModes.Constant)
+                return pos < m_vdWaveLengths[left + 1] ? m_vdValues[left] : m_vdValues[left + 1];
 
             return 0.0;
         }

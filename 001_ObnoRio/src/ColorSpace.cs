@@ -138,9 +138,10 @@ namespace ObnoRio
         {
             double x, y, z;
 
-            // Reset for every target. Only HSV/HSI set it again. An unknown code throws with the
-            // flag cleared and the delegates left unchanged.
+            // Reset for every target. Only HSV/HSI set them again. An unknown code throws with the
+            // flag and toRGB reset and the other delegates left unchanged.
             this.m_bDoDirectConversion = false;
+            this.toRGB = new Calc( m_ColorConversion.XYZ_RGB );
             switch( ColorSpace )
             {
                 case (int)COLSPA_TYPE.COLSPA_CIE_RGB:

@@ -49,7 +49,7 @@ namespace ObnoRio
             }
             else
             {
-                xd = -2.0064e9 / (temperature * temperature * temperature) + 1.901e6 / (temperature * temperature) + 0.24748e3 / temperature + 0.237040;
+                xd = -2.0064e9 / (temperature * temperature * temperature) + 1.9018e6 / (temperature * temperature) + 0.24748e3 / temperature + 0.237040;
             }
             yd = -3.0 * xd * xd + 2.870 * xd - 0.275;
             // Both factors share the same denominator. At 6504 K, xd ≈ 0.3127.

@@ -333,7 +333,7 @@ namespace ObnoRio
 
                 if (pi.Length == 0)
                 {
-                    str.Append("()\n");
+                    str.Append("()");
                 }
                 else
                 {

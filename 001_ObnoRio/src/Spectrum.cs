@@ -288,9 +288,9 @@ namespace ObnoRio
                 sum += Math.Abs(K1 * Value(i) - obs_lam_ptr.Value(i));
 
             // The absolute difference is averaged over the 401 nm points from 380 to 780 and then
-            // divided by the observer function's integral.
+            // divided by the observer function's mean over the same points.
             sum /= Intend - Intstart + 1;
-            sum /= obs_lam_ptr.Integral(Intstart, Intend, 1);
+            sum /= obs_lam_ptr.Integral(Intstart, Intend, 1) / (Intend - Intstart + 1);
             return sum;
         }
 

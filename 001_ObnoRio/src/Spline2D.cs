@@ -398,7 +398,7 @@ namespace ObnoRio
                 double lastAnorm = einsnorm(ap, ll, J);
                 anorm[J] = lastAnorm;
                 if (2 <= J)
-                    incabs_vector(anorm, 1, ap, ll, n);
+                    incabs_vector(anorm, 1, ap, ll, J - 1);
                 ll = ll + J;
             }
 
@@ -1042,7 +1042,7 @@ namespace ObnoRio
                     mm = dm;
             }
 
-            double dk = 1.0 / Math.Sqrt(mm);
+            double dk = mm > 0.0 ? 1.0 / Math.Sqrt(mm) : 1.0;
             for (i = 1; i <= n; i++)
             {
                 x[i] = dk * x[i];
@@ -1055,14 +1055,13 @@ namespace ObnoRio
         }
 
         /// <summary>
-        /// This is a relative comparison, so two zeros give 0/0 = NaN, which compares false: equal
-        /// zero coordinates never count as similar.
+        /// This is a relative comparison; equal values, two zeros included, count as similar.
         /// </summary>
         static bool tooSimilar(double d1, double d2)  // returns if they are nearly equal, relatively
         {
             double sum = Math.Abs(d1) + Math.Abs(d2);
             double diff = Math.Abs(d1 - d2);
-            return ((diff / sum) < 0.0001); // else differences in parts per 10000
+            return (diff == 0.0 || (diff / sum) < 0.0001); // else differences in parts per 10000
         }
     }
 }

@@ -238,8 +238,8 @@ namespace ObnoRio
         }
 
         /// <summary>
-        /// Returns the row one step before the first row hotter than temp. The result can be
-        /// negative when temp is below row startIdx.
+        /// Returns the row one step before the first row hotter than temp, or the last row
+        /// visited when none is. The result can be negative when temp is below row startIdx.
         /// </summary>
         private int findInvIdx( int startIdx, 
                                 int endIdx, 
@@ -253,13 +253,14 @@ namespace ObnoRio
             if (endIdx >= this.m_iTemp2kukvTabSize)
                 endIdx = this.m_iTemp2kukvTabSize;
 
-            for (int i = startIdx; i < this.m_iTemp2kukvTabSize; i+=steps)
+            int i;
+            for (i = startIdx; i < this.m_iTemp2kukvTabSize; i+=steps)
             {
                 if (temp < m_Temp2kukvTab[i, 0]) 
                     return i - steps;
             }
 
-            return this.m_iTemp2kukvTabSize-1;
+            return i - steps;
         }
 
         public void CorColorTemp2kukv(double temp, double duv, out double ku, out double kv)

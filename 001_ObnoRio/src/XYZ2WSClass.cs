@@ -147,7 +147,7 @@ namespace ObnoRio
             // Purple when the direction lies outside the fan between the first and last locus
             // directions.
             if (cross(m_vdTabdx[0], m_vdTabdy[0], dx, dy) > 0.0)
-                if (cross(m_vdTabdx[n - 1], m_vdTabdy[n - 1], dx, dy) < 0.0)
+                if (cross(m_vdTabdx[n], m_vdTabdy[n], dx, dy) < 0.0)
                     return true;
 
             return false;

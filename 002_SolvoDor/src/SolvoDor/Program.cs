@@ -52,8 +52,9 @@ namespace SolvoDor
                 for (int i = 0, Nr = ActReg.Length; i < Nr; i++)
                 {
                     // This is a prefix match against HKCR key names. Any key starting with the
-                    // name counts as registered, and the tool returns 0 without running regasm.
-                    if (ActReg[i].StartsWith(NetName, StringComparison.OrdinalIgnoreCase))
+                    // name and a dot counts as registered, and the tool returns 0 without running
+                    // regasm.
+                    if (ActReg[i].StartsWith(NetName + ".", StringComparison.OrdinalIgnoreCase))
                     {
                         Console.WriteLine(args[0] + " ist schon registriert");
                         return 0;
@@ -145,8 +146,10 @@ namespace SolvoDor
                 process.StartInfo = p;
                 process.Start();
 
-                string err = process.StandardError.ReadToEnd();
+                // Standard error is read alongside, so neither pipe can fill up and stop regasm.
+                var errTask = process.StandardError.ReadToEndAsync();
                 string res = process.StandardOutput.ReadToEnd();
+                string err = errTask.Result;
                 process.WaitForExit();
                 Console.WriteLine(res);
                 Console.WriteLine(err);
