@@ -32,9 +32,9 @@ namespace ObnoRio
         /// </summary>
         private void setDefault()
         {
-            m_iExtrapolation = 0;
-            m_iInterpolation = 2;
-            m_iLowPass = 0;
+            m_iExtrapolation = (int)interExtraModes.Zero;
+            m_iInterpolation = (int)interExtraModes.Cubic;
+            m_iLowPass = (int)lowPassModes.none;
             m_dLowPassWidth = 1.0;
             SetExponent(1.0);
             m_bIsEquidistantWL = true;

@@ -87,7 +87,7 @@ namespace ObnoRio
 			this.toRGB = new ColorSpace.Calc( m_ColorConversion.XYZ_RGB );
 			// The default target is CIE RGB, with an equal-energy reference colour of 17.6965 per
 			// channel.
-			this.SetDestination(1, 17.6965, 17.6965, 17.6965);
+			this.SetDestination((int)COLSPA_TYPE.COLSPA_CIE_RGB, 17.6965, 17.6965, 17.6965);
 		}
 
         ///////////////////////////////////////////////////////////////////////////////

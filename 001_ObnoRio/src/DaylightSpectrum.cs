@@ -35,11 +35,11 @@ namespace ObnoRio
             if (s_S0Spectrum == null)
             {
                 s_S0Spectrum = new ChartSpectrum(s_Spectrum_S0, 300.0, 5.0,"S0-Spectrum");
-                s_S0Spectrum.SetInterpolation(2);
+                s_S0Spectrum.SetInterpolation((int)interExtraModes.Cubic);
                 s_S1Spectrum = new ChartSpectrum(s_Spectrum_S1, 300.0, 5.0,"S1-Spectrum");
-                s_S1Spectrum.SetInterpolation(2);
+                s_S1Spectrum.SetInterpolation((int)interExtraModes.Cubic);
                 s_S2Spectrum = new ChartSpectrum(s_Spectrum_S2, 300.0, 5.0, "S2-Spectrum");
-                s_S2Spectrum.SetInterpolation(2);
+                s_S2Spectrum.SetInterpolation((int)interExtraModes.Cubic);
             }
 
             double xd, yd;

@@ -161,8 +161,8 @@ namespace ObnoRio
                                             WaveLengths,
                                             "SpectrumEvaluationWrapper");
                 
-                // Interpolation mode 1 is set before XYZ and Integral are evaluated.
-                cs.SetInterpolation(1);     // notwendig, sonst kann es uU zu krummen Werten am Start des Spektrums kommen
+                // Linear interpolation is set before XYZ and Integral are evaluated.
+                cs.SetInterpolation((int)interExtraModes.Linear);     // notwendig, sonst kann es uU zu krummen Werten am Start des Spektrums kommen
 
                 this.m_Spectrum     = cs;
 

@@ -96,7 +96,7 @@ namespace ObnoRio
 			// m_Type, so an added illuminant type needs entries there as well as in XYZ and
 			// NameByType.
 			ChartSpectrum spc=new ChartSpectrum(Intern.StandardIlluminantArray(m_Type),Intern.StandardIlluminantStart(m_Type),Intern.StandardIlluminantStep(m_Type),Name());
-			spc.SetExtrapolation(1);spc.SetInterpolation(2);
+			spc.SetExtrapolation((int)interExtraModes.Linear);spc.SetInterpolation((int)interExtraModes.Cubic);
 			return spc;
 		}
 		/// <summary>

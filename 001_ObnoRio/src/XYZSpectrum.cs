@@ -51,9 +51,9 @@ namespace ObnoRio
             // The X spectrum uses column 0 of the observer table. Start and step come from the
             // same observer, so the samples line up with their wavelengths.
             this.InitByDoubleVector( Intern.XYZArray( 0, observer ), Intern.XYZArrayStart( observer ), Intern.XYZArrayStep( observer ), name );
-            // Interpolation mode 2 is set after every InitByDoubleVector, so a change of observer
+            // Cubic interpolation is set after every InitByDoubleVector, so a change of observer
             // keeps the same interpolation.
-            this.SetInterpolation(2);
+            this.SetInterpolation((int)interExtraModes.Cubic);
         }
 	}
 
@@ -105,7 +105,7 @@ namespace ObnoRio
             string name = "Y-Spectrum (" + Intern.ObserverName(observer) + ")";
             // The Y spectrum uses column 1 of the observer table.
             this.InitByDoubleVector( Intern.XYZArray( 1, observer ), Intern.XYZArrayStart( observer ), Intern.XYZArrayStep( observer ), name );
-            this.SetInterpolation(2);
+            this.SetInterpolation((int)interExtraModes.Cubic);
         }
 	}
 
@@ -157,7 +157,7 @@ namespace ObnoRio
             string name = "Z-Spectrum (" + Intern.ObserverName( observer ) + ")";
             // The Z spectrum uses column 2 of the observer table.
             this.InitByDoubleVector( Intern.XYZArray( 2, observer ), Intern.XYZArrayStart( observer ), Intern.XYZArrayStep( observer ), name );
-            this.SetInterpolation(2);
+            this.SetInterpolation((int)interExtraModes.Cubic);
         }
 	}
 
@@ -233,7 +233,7 @@ namespace ObnoRio
             }
 
             this.InitByDoubleVector( newarray, Intern.XYZArrayStart( observer ), Intern.XYZArrayStep( observer ), name );
-            this.SetInterpolation(2);
+            this.SetInterpolation((int)interExtraModes.Cubic);
         }
     }
 
@@ -305,7 +305,7 @@ namespace ObnoRio
             }
 
             this.InitByDoubleVector( newarray, Intern.XYZArrayStart( observer ), Intern.XYZArrayStep( observer ), name );
-            this.SetInterpolation(2);
+            this.SetInterpolation((int)interExtraModes.Cubic);
         }
     }
 }
