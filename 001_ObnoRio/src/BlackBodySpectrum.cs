@@ -41,14 +41,12 @@ namespace ObnoRio
             double f = Math.Exp(1.4388e-2 / (pos * m_dTemperature)) - 1.0;
             // Planck's law without the first radiation constant, so only relative values are
             // meaningful.
-            double val = 1.0 / (pos5 * f);
-            return val;
+            return 1.0 / (pos5 * f);
         }
 
         public override string Name()
         {
-            string name = "BlackBody (" + m_dTemperature.ToString() + "°K)";
-            return name;
+            return "BlackBody (" + m_dTemperature.ToString() + "°K)";
         }
         private double m_dTemperature;
     }

@@ -431,8 +431,7 @@ namespace ObnoRio
                 // Example: first 400, step 10, values 2 and 4, pos 403. Then half = 0.3 and the
                 // result is 0.7*2 + 0.3*4 = 2.6.
                 double diffxx = half - hidx;
-                double res = (1.0 - diffxx) * m_vdValues[hidx] + diffxx * m_vdValues[hidx + 1];
-                return res;
+                return (1.0 - diffxx) * m_vdValues[hidx] + diffxx * m_vdValues[hidx + 1];
             }
 
             // Constant holds the value of the grid point at or below pos.
@@ -589,8 +588,7 @@ namespace ObnoRio
             if (m_iInterpolation == (int)interExtraModes.Linear)
             {
                 double half = (pos - m_vdWaveLengths[left]) / (m_vdWaveLengths[left + 1] - m_vdWaveLengths[left]);
-                double res = (1.0 - half) * m_vdValues[left] + half * m_vdValues[left + 1];
-                return res;
+                return (1.0 - half) * m_vdValues[left] + half * m_vdValues[left + 1];
             }
 
             if (m_iInterpolation == (int)interExtraModes.Constant)

@@ -215,7 +215,7 @@ namespace ObnoRio
 
         public void SetObserver(ObserverType observer)
         {
-            string sObserverName = Intern.ObserverName(observer);
+            Intern.ObserverName(observer);
             m_Observer = observer;
             if (m_XYZ2WSClass != null)
                 m_XYZ2WSClass.SetObserver(observer);

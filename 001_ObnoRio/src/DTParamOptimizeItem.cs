@@ -65,9 +65,7 @@ namespace ObnoRio
             }
 
             // durch die Anzahl der Stützstellen dividieren
-            ds = distsum / 36.0;
-
-            return ds;
+            return distsum / 36.0;
         }
 
         public override void Mofify(double sigma)

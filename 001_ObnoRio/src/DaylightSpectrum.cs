@@ -63,14 +63,12 @@ namespace ObnoRio
         /// </summary>
         protected override double OriginalValue(double pos)
         {
-            double val = s_S0Spectrum.Value(pos) + m_dM1 * s_S1Spectrum.Value(pos) + m_dM2 * s_S2Spectrum.Value(pos);
-            return val;
+            return s_S0Spectrum.Value(pos) + m_dM1 * s_S1Spectrum.Value(pos) + m_dM2 * s_S2Spectrum.Value(pos);
         }
 
         public override string Name()
         {
-            string sRet = "Daylight ("+m_dTemperature.ToString()+"°K)";
-            return sRet;
+            return "Daylight ("+m_dTemperature.ToString()+"°K)";
         }
 
         private static readonly double[] s_Spectrum_S0 = 

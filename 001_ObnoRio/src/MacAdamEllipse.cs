@@ -131,13 +131,9 @@ namespace ObnoRio
                 throw new ErrException( ErrCode.MacAdamEllipseNotInitialized, "" );
             }
 
-            double radius;
-
             // Points outside the 25 table points are evaluated by the spline however it treats
             // them. No range check happens here.
-            radius = this.m_RadiusASpline.valueAt( kx, ky );
-
-            return radius;
+            return this.m_RadiusASpline.valueAt( kx, ky );
         }
 
         /// <summary>
@@ -154,11 +150,7 @@ namespace ObnoRio
                 throw new ErrException( ErrCode.MacAdamEllipseNotInitialized, "" );
             }
 
-            double radius;
-
-            radius = this.m_RadiusBSpline.valueAt( kx, ky );
-
-            return radius;
+            return this.m_RadiusBSpline.valueAt( kx, ky );
         }
 
         /// <summary>
@@ -175,12 +167,8 @@ namespace ObnoRio
                 throw new ErrException( ErrCode.MacAdamEllipseNotInitialized, "" );
             }
 
-            double angle;
-
             // The angle is returned in the same unit as the angle columns of the table.
-            angle = this.m_AngleSpline.valueAt( kx, ky );
-
-            return angle;
+            return this.m_AngleSpline.valueAt( kx, ky );
         }
 
         // TABELLE

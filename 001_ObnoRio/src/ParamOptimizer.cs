@@ -34,14 +34,14 @@ namespace ObnoRio
             }
             // sigma falls from 1 in the first generation to exp(-10·(n-1)/n), about 4.5e-5 at the
             // end.
-            double sigmaFactor = -10.0 / (double)(generationcount);
+            double sigmaFactor = -10.0 / generationcount;
 
             for (int j = 0; j < generationcount; j++)
             {
                 SortedDictionary<double, ParamOptimizeItem> TmpDict =
                 new SortedDictionary<double, ParamOptimizeItem>();
 
-                double sigma = Math.Exp(sigmaFactor * (double)(j));
+                double sigma = Math.Exp(sigmaFactor * j);
 
                 foreach (ParamOptimizeItem item in pop)
                 {

@@ -97,14 +97,13 @@ namespace ObnoRio
         {
             int low = wlArr.GetLowerBound(0);
             int up = wlArr.GetUpperBound(0);
-            int size = up - low + 1;
 
             // The clone keeps the input's bounds and length, so the result lines up index for
             // index with wlArr.
             double[] res = (double[])wlArr.Clone();
 
             for (int i = low; i <= up; i++)
-                res[i] = Value((double)wlArr[i]);
+                res[i] = Value(wlArr[i]);
 
             return res;
         }
@@ -194,9 +193,7 @@ namespace ObnoRio
             // 200 items per generation over 100 generations; the black body fitted to this
             // spectrum gives the distribution temperature.
             DTParamOptimizeItem item = (DTParamOptimizeItem)ParamOptimizer.Solve(new DTParamOptimizeItem(new BlackBodySpectrum(), this, T), 200, 100);
-            T = item.Temperature();
-
-            return T;
+            return item.Temperature();
         }
 
         /// <summary>

@@ -666,13 +666,11 @@ namespace ObnoRio
         {
             double temp, max, axe, t;
             double ak, akm1, bk, bkm1, denom, km1k, x, y;
-            int info;
             double alpha;
             int ik;
             int km1;
             int jmax, jmaxcol, jj, j, jcol, k, kp;
 
-            info = 0;
             alpha = (1.0 + Math.Sqrt(17.0)) / 8.0;
 
             jmaxcol = 0;
@@ -684,8 +682,6 @@ namespace ObnoRio
                 if (k <= 1)
                 {
                     pvt[1] = 1;
-                    if (ap[1] == 0.0)
-                        info = 1;
                     return;
                 }
 
@@ -753,7 +749,6 @@ namespace ObnoRio
                 // skipped.
                 if (temp == 0.0 && axe == 0.0)
                 {
-                    info = k;
                     pvt[k] = k;
                 }
                 else

@@ -113,8 +113,6 @@ namespace ObnoRio
             // n is the last index, so the search stops one entry before it and idx + 1 in callers
             // stays inside the table.
             int n = m_vdTabdy.GetUpperBound(0);
-            double sc = scalar(m_vdTabdx[start], m_vdTabdy[start], dx, dy);
-            double sp = cross(m_vdTabdx[start], m_vdTabdy[start], dx, dy);
 
             // Steps along the locus until the next direction lies on the far side of (dx, dy) with
             // positive scalar and cross product, and returns the entry just before it.
@@ -124,8 +122,6 @@ namespace ObnoRio
                 if (!(newstart < n))
                     return start;
 
-                sc = scalar(m_vdTabdx[newstart], m_vdTabdy[newstart], dx, dy);
-                sp = cross(m_vdTabdx[newstart], m_vdTabdy[newstart], dx, dy);
                 if (scalar(m_vdTabdx[newstart], m_vdTabdy[newstart], dx, dy) > 0.0)
                     if (cross(m_vdTabdx[newstart], m_vdTabdy[newstart], dx, dy) > 0.0)
                         return start;

@@ -114,8 +114,7 @@ namespace SolvoDor
             Console.WriteLine(DirNet);
             if (DirNet == "")
             {
-                string mess = "Es wurde kein .NET-Framework mit einer regasm.exe gefunden !";
-                Console.WriteLine(mess);
+                Console.WriteLine("Es wurde kein .NET-Framework mit einer regasm.exe gefunden !");
                 return -3;
             }
             String regasmlocation =  DirNet + "\\regasm.exe";
