@@ -238,7 +238,7 @@ namespace ObnoRio
         /// parabola needs at least three points, so fewer is reported as a low-pass width that is
         /// too small.
         /// </summary>
-        private static double DoParabelFitting(double[] waveLenghts, double[] values, double pos)
+        private static double DoParabelFitting(double[] waveLengths, double[] values, double pos)
         {
             if (values.Length < 3) throw new ErrException(ErrCode.LowPassWitdhTooSmall, "weniger als 3 Stützstellen");
 
@@ -251,7 +251,7 @@ namespace ObnoRio
             for (int i = 0; i < values.Length; i++)
             {
                 n += 1.0;
-                x = waveLenghts[i];
+                x = waveLengths[i];
 	            xPow1 += x;
 	            xPow2 += x*x;
 	            xPow3 += x*x*x;

@@ -47,7 +47,7 @@ namespace ObnoRio
             this.m_BBSpectrum.SetTemperature( this.m_dTemp );
             // The black body is also normalised to 1 at 560 nm. The ratio below then compares only
             // the shapes.
-            double dgelsspec = 1.0 / this.m_BBSpectrum.Value( 560.0 );  // Faktor zur Normierung des BB-Spektrums
+            double bbFactor = 1.0 / this.m_BBSpectrum.Value( 560.0 );  // Faktor zur Normierung des BB-Spektrums
 
             distsum = 0.0;
             // The samples are 400, 410, …, 750 nm, which makes 36 points. The divisor of 36
@@ -55,7 +55,7 @@ namespace ObnoRio
             for( double wavelength = 400.0; wavelength < 755.0; wavelength += 10.0 )
             {
                 // Lampen-Spektrum und BB-Spektrum sind bei 560 nm 1.0
-                res = 1.0 - this.m_dSpecFactor * this.m_Spectrum.Value( wavelength ) / ( dgelsspec * this.m_BBSpectrum.Value( wavelength ) );
+                res = 1.0 - this.m_dSpecFactor * this.m_Spectrum.Value( wavelength ) / ( bbFactor * this.m_BBSpectrum.Value( wavelength ) );
 
                 // quadriere den Abstand
                 ds = res * res;
@@ -68,7 +68,7 @@ namespace ObnoRio
             return distsum / 36.0;
         }
 
-        public override void Mofify(double sigma)
+        public override void Modify(double sigma)
         {
             // The step is relative: the temperature is multiplied by (1 + random). A temperature
             // of 0 therefore never moves.

@@ -26,7 +26,7 @@ namespace ObnoRio
         /// entspricht dem Verhältnis zur Startsstandardabweichung
         /// </summary>
         /// <param name="sigma"></param>
-        public abstract void Mofify(double sigma);
+        public abstract void Modify(double sigma);
 
         /// <summary>
         /// One shared generator seeded from the clock, so items created in quick succession do not

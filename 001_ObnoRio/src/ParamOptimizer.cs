@@ -30,7 +30,7 @@ namespace ObnoRio
             {
                 pop[i] = start.Clone();
                 if (i > 0)
-                    pop[i].Mofify(1.0);
+                    pop[i].Modify(1.0);
             }
             // sigma falls from 1 in the first generation to exp(-10·(n-1)/n), about 4.5e-5 at the
             // end.
@@ -52,7 +52,7 @@ namespace ObnoRio
                     for (int i = 1; i < q; i++)
                     {
                         ParamOptimizeItem newItem = item.Clone();
-                        newItem.Mofify(sigma);
+                        newItem.Modify(sigma);
                         TmpDict[newItem.Evaluate()] = newItem;
                     }
                 }

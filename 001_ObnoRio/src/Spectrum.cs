@@ -161,13 +161,11 @@ namespace ObnoRio
 
             XYZ2CCTClass xyz2cct = new XYZ2CCTClass();
             xyz2cct.SetObserver(observer);
-            double CCT, Err;
+            double CCT, DUV;
             xyz2cct.XYZtoCorColorTemp(X, Y, Z,
-           out Err, out CCT);
+           out CCT, out DUV);
 
-            // Returns the value written to Err, which is the fourth argument of XYZtoCorColorTemp;
-            // DistributionTemperature reads that same position as the temperature.
-            return Err;
+            return CCT;
         }
 
         /// <summary>

@@ -707,9 +707,9 @@ namespace ObnoRio
                     jmaxcol = jmax * (jmax - 1) / 2;
                     int tmpAPPos = jmaxcol + 2 * jmax;
 
-                    for (int dummycounter = jmax + 1;
-                         dummycounter <= k;
-                         tmpAPPos += dummycounter, dummycounter++)
+                    for (int col = jmax + 1;
+                         col <= k;
+                         tmpAPPos += col, col++)
                         if (Math.Abs(ap[tmpAPPos]) > max)
                         {
                             max = Math.Abs(ap[tmpAPPos]);
@@ -726,9 +726,9 @@ namespace ObnoRio
                         }
                     }
 
-                    int lll = jmax + jmaxcol;
+                    int jmaxDiag = jmax + jmaxcol;
 
-                    if (Math.Abs(ap[lll]) >= alpha * max)
+                    if (Math.Abs(ap[jmaxDiag]) >= alpha * max)
                     {
                         blobild = 1;
                         kspecial = true;
@@ -786,23 +786,23 @@ namespace ObnoRio
                             akm1 = ap[ik] / km1k;
                             denom = 1.0 - ak * akm1;
 
-                            int ttt = ik
+                            int jcolOffset = ik
                                 - (k - 1) - (k - 2);
-                            for (int iii = 1; iii < k - 1; iii++)
+                            for (int i = 1; i < k - 1; i++)
                             {
-                                jcol = k - 1 - iii;
+                                jcol = k - 1 - i;
                                 int km1kjj = ik + jcol;
                                 bk = ap[km1kjj] / km1k;
                                 int dkkm1jj = km1 + jcol;
                                 bkm1 = ap[dkkm1jj] / km1k;
                                 x = (akm1 * bk - bkm1) / denom;
                                 y = (ak * bkm1 - bk) / denom;
-                                incmul_vector(jcol, x, ap, ik + 1, ap, ttt + 1);
-                                incmul_vector(jcol, y, ap, km1 + 1, ap, ttt + 1);
+                                incmul_vector(jcol, x, ap, ik + 1, ap, jcolOffset + 1);
+                                incmul_vector(jcol, y, ap, km1 + 1, ap, jcolOffset + 1);
 
                                 ap[km1kjj] = x;
                                 ap[dkkm1jj] = y;
-                                ttt -= (jcol - 1);
+                                jcolOffset -= (jcol - 1);
                             }
                         }
 
@@ -824,24 +824,24 @@ namespace ObnoRio
                             for (j = jmax; j <= k; j++)
                             {
                                 jcol = k + jmax - j;
-                                int t2 = ik + jcol;
-                                double te = ap[jj];
-                                ap[jj] = ap[t2];
-                                ap[t2] = te;
+                                int kk = ik + jcol;
+                                t = ap[jj];
+                                ap[jj] = ap[kk];
+                                ap[kk] = t;
                                 jj -= (jcol - 1);
                             }
                         }
 
-                        int f_tmpp = ik
+                        int jcolOffset = ik
                             - (k - 1);
-                        for (int cii = 1; cii < k; cii++)
+                        for (int i = 1; i < k; i++)
                         {
-                            jcol = k - cii;
+                            jcol = k - i;
                             int dd = ik + jcol;
                             x = -ap[dd] / ap[kp];
-                            incmul_vector(jcol, x, ap, ik + 1, ap, f_tmpp + 1);
+                            incmul_vector(jcol, x, ap, ik + 1, ap, jcolOffset + 1);
                             ap[dd] = x;
-                            f_tmpp -= (jcol - 1);
+                            jcolOffset -= (jcol - 1);
                         }
 
                         pvt[k] = kspecial ? jmax : k;

@@ -269,7 +269,7 @@ namespace ObnoRio
         /// <param name="yp">y-Koordinate</param>
         public void WS2xy(double W, double S, out double xp, out double yp)
         {
-            double xWS1, yWS1, _xWS2, _yWS2;
+            double xWS1, yWS1, xWS2, yWS2;
 
             Init();
             xp = m_dRefCol_x;
@@ -322,11 +322,11 @@ namespace ObnoRio
                 else
                 {
                     idx = m_vdTabdx.GetUpperBound(0);
-                    _xWS2 = m_vdTabdx[idx] - m_vdTabdx[0];
-                    _yWS2 = m_vdTabdy[idx] - m_vdTabdy[0];
+                    xWS2 = m_vdTabdx[idx] - m_vdTabdx[0];
+                    yWS2 = m_vdTabdy[idx] - m_vdTabdy[0];
                     // Scales the complementary direction to meet the purple line between the first
                     // and last locus points.
-                    res = (_yWS2 * m_vdTabdx[0] - _xWS2 * m_vdTabdy[0]) / (_yWS2 * xWS1 - yWS1 * _xWS2);
+                    res = (yWS2 * m_vdTabdx[0] - xWS2 * m_vdTabdy[0]) / (yWS2 * xWS1 - yWS1 * xWS2);
                     double xp1 = res * xWS1;
                     double yp1 = res * yWS1;
                     xp = m_dRefCol_x + S * xp1;
