@@ -1010,7 +1010,7 @@ namespace ObnoRio
         /// <summary>
         /// Moves the points so their mean is at the origin and the farthest one lies at radius 1.
         /// This keeps the kernel and monomial values well scaled. A single point, or points that
-        /// all coincide, gives mm = 0, and dk becomes infinite.
+        /// all coincide, gives mm = 0, and dk is then 1.
         /// </summary>
         static void ekreistrafo(double[] x, double[] y, int n, double[] ektrf)
         {
